@@ -385,7 +385,7 @@ public class CMngHero {
     /// Add or reduce postive value or minus value
     /// </summary>
     /// <param name="num"></param>
-    public void AddUp(int num) {
+    public void AddUp(int num = 1) {
         mHp += num;
         cmd.mngUI.UpdateHp(mHp);
         cmd.mngUI.ScaleHp();
@@ -459,7 +459,7 @@ public class CMngHero {
         int dis = bHushenqiu - lstHushenqiu.Count;
         GameObject goHushenqiu;
         for (int i = 0; i < dis; i++) {
-            goHushenqiu = BaseUtils.LoadGameObject("Widget/goHushenqiu", trEn, true);
+            goHushenqiu = BaseUtils.LoadGameObject("Widget/goHushenqiu", trEn, 3);
             lstHushenqiu.Add(goHushenqiu);
         }
         dis = lstHushenqiu.Count;
@@ -534,7 +534,7 @@ public class CMngHero {
         if (!isSheet) {
             isSheet = true;
             if (mBuffSheet == null) {
-                mBuffSheet = BaseUtils.LoadGameObject("Widget/fxSheet", trEn, true);
+                mBuffSheet = BaseUtils.LoadGameObject("Widget/fxSheet", trEn, 3);
             }
         }
     }

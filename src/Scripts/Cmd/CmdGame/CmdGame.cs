@@ -280,7 +280,7 @@ public class CmdGame : MonoBehaviour
         MngData.mcsPlayer.mcnValidPropNum = mngProp.ValidPropNum;
 
         const int MAX_VALID_PROP_NUM = 5;
-        ArrPropData arrProp;
+        MdlProp arrProp;
         for (int i = 0; i < MAX_VALID_PROP_NUM;i++)
         {
             arrProp = mngProp.ArrProp[i];
