@@ -288,6 +288,23 @@ public class CMngUI
         CSound.sound.Play("star", 0.7f);
     }
 
+    public void ShowSucDlg()
+    {
+        xDlg = BaseUtils.LoadGameObject("Forms/fmSuc", cmd.UIMain);
+        RectTransform tr = xDlg.transform as RectTransform;
+        tr.localScale = Vector3.one;
+        tr.localPosition = new Vector3(0, 0, 0);
+        tr.sizeDelta = new Vector2(4, 4);
+        DealWithDlg(xDlg, true);
+        int num = cmd.GetStarNum();
+        for (int i = 0; i < num; ++i)
+        {
+            Transform star = tr.FindChild(string.Format("mg/star{0}", i + 1));
+            star.gameObject.SetActive(true);
+            star.DOScale(Vector3.zero, 0.3f).From().SetDelay(0.3f * (i + 1)).SetUpdate(true).OnStart(br);
+        }
+    }
+
     public void HideSucDlg()
     {
         DealWithDlg(null, false);

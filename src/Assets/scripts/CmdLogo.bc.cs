@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public partial class CmdLogo : MonoBehaviour {
+	//第二个logo完全显示
+	private void bc(){
+		imgLogo1.gameObject.SetActive(false);
+	}
+}
