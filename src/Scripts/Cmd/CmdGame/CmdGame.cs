@@ -100,7 +100,7 @@ public class CmdGame : MonoBehaviour
 
     private void OnDisable()
     {
-        Core = null;
+        if (Core == this) Core = null;
     }
 
     private void Start()
