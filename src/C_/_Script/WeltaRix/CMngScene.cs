@@ -141,7 +141,7 @@ public class CMngScene
         {
             if (CGod.Core.curCp == MngData.xMapCount)
             {
-                cmd.End(true);
+                cmd.End(false);
                 cmd.GameOver();
             }
             else
