@@ -206,7 +206,8 @@ public class CSound {
 		float tt = 0.0f;
 		float t0 = Time.realtimeSinceStartup;
 		while(tt < s){
-			if(sa.isPause){
+			while(sa.isPause && !sa.isStop){
+				t0 = Time.realtimeSinceStartup;
 				yield return 1;
 			}
 			tt += Time.realtimeSinceStartup - t0;
