@@ -188,7 +188,7 @@ namespace DG.Tweening
             if (tweens.Count == 0) return;
             float dt = Time.deltaTime, udt = Time.unscaledDeltaTime;
             foreach (Tween t in tweens.ToArray())
-                if (t.active) t.Advance(t.independent ? udt : dt);
+                if (t.active) Engine.Guard(() => t.Advance(t.independent ? udt : dt));
             tweens.RemoveAll(t => !t.active);
         }
 
