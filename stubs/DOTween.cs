@@ -8,7 +8,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InBack, OutBack }
+    public enum Ease { Linear, OutQuad, InOutCubic, OutBack }
     public enum LoopType { Restart, Yoyo }
     public enum RotateMode { Fast, FastBeyond360 }
 
@@ -81,18 +81,10 @@ namespace DG.Tweening
 
         internal static float Eval(Ease e, float p)
         {
-            const float s = 1.70158f, hp = System.MathF.PI / 2;
+            const float s = 1.70158f;
             switch (e) {
                 case Ease.Linear: return p;
-                case Ease.InSine: return 1 - System.MathF.Cos(p * hp);
-                case Ease.OutSine: return System.MathF.Sin(p * hp);
-                case Ease.InOutSine: return -(System.MathF.Cos(System.MathF.PI * p) - 1) / 2;
-                case Ease.InQuad: return p * p;
-                case Ease.InOutQuad: return p < 0.5f ? 2 * p * p : -1 + (4 - 2 * p) * p;
-                case Ease.InCubic: return p * p * p;
-                case Ease.OutCubic: p -= 1; return p * p * p + 1;
                 case Ease.InOutCubic: return p < 0.5f ? 4 * p * p * p : (p - 1) * (2 * p - 2) * (2 * p - 2) + 1;
-                case Ease.InBack: return p * p * ((s + 1) * p - s);
                 case Ease.OutBack: p -= 1; return p * p * ((s + 1) * p + s) + 1;
                 default: return -p * (p - 2);
             }

@@ -55,9 +55,9 @@ namespace UnityEngine.UI
                     if (p.target == null) continue;
                     MethodInfo m = p.target.GetType().GetMethod(p.method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                     ParameterInfo[] ps = m.GetParameters();
-                    m.Invoke(p.target, ps.Length == 0 ? null : new[] { Convert.ChangeType(p.arg, ps[0].ParameterType, CultureInfo.InvariantCulture) });
+                    Engine.Guard(() => m.Invoke(p.target, ps.Length == 0 ? null : new[] { Convert.ChangeType(p.arg, ps[0].ParameterType, CultureInfo.InvariantCulture) }));
                 }
-                foreach (Events.UnityAction a in listeners.ToArray()) a();
+                foreach (Events.UnityAction a in listeners.ToArray()) Engine.Guard(() => a());
             }
         }
     }
