@@ -136,6 +136,23 @@ public class PlayTests
         Assert.Null(Slot(5));
     }
 
+    // A clone refused on a clone's tile leaves the prop picked: picking it again cancels, and the hero walks on.
+    [Fact]
+    public void CloneOnAClonesTileIsRefusedAndStaysPicked()
+    {
+        CmdGame cmd = Play.Level(1);
+        cmd.mngProp.AddProp(5, 2);
+        Player.Wait(0.1f);
+        Use(5, 1, 1);
+        Use(5, 1, 1);
+        Assert.Equal("1", Play.Text(Slot(5) + "/num"));
+        Assert.NotEqual("", Targets());
+        Pick(5);
+        Assert.Equal("", Targets());
+        Play.Step(2);
+        Assert.Equal("1,4", Hero());
+    }
+
     [Fact]
     public void HouseSavesAndGoesOnLastLevelGoesHomeHpZeroOffersPaidReviveAndGodMode()
     {

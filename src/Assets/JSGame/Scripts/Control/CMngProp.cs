@@ -527,6 +527,8 @@ public class CMngProp {
 			cmd.mngUI.SetImgColorWhite(xLastActiveProp);
 			FSM.ChangeViceState(ESM.none);
 			xLastActiveProp.transform.localScale=Vector3.one;
+		} else {
+			oAvalid=false;
 		}
 	
 	}
