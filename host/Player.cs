@@ -105,7 +105,10 @@ public static class Player
     {
         GameObject go = path == null ? null : GameObject.Find(path);
         if (path != null && go == null)
+        {
             Console.WriteLine("nothing shown at " + path);
+            return;
+        }
         foreach (GameObject root in go != null ? new[] { go } : Engine.Roots.ToArray())
             Show(root.transform, 0);
     }
