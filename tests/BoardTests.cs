@@ -207,6 +207,8 @@ public class BoardTests
         Assert.Equal("10", Score());
         Assert.Equal(hp, Hp());
         Assert.Equal(fires, Count(cmd.transform, "fxFire"));
+        Player.Wait(1);
+        Assert.Equal(0, Count(cmd.transform, "fxFire"));
     }
 
     [Fact]
