@@ -238,15 +238,19 @@ public class BoardTests
         Assert.Equal(new[] { 0, 2 }, Play.Hero());
     }
 
-    // The bat stays until its way to the hero is 3 steps or less.
+    // The bat stays until its way to the hero is 3 steps or less, then leaves the pickup it stood on.
     [Fact]
-    public void BatWaitsUntilTheHeroIsNear()
+    public void BatWaitsUntilTheHeroIsNearThenLeavesItsPickup()
     {
-        Play.Level(6);
+        CmdGame cmd = Play.Level(6);
         Steps("222");
         Assert.Equal(new[] { 3, 4 }, At(En(0)));
         Steps("4");
         Assert.Equal(new[] { 2, 4 }, At(En(0)));
+        PutHero(3, 5);
+        Steps("1");
+        Assert.Equal("block1", cmd.sceneInfo.tiles[4][3].go.name);
+        Assert.Equal("4", Hp());
     }
 
     [Fact]
