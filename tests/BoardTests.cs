@@ -101,6 +101,13 @@ public class BoardTests
         Assert.Null(CmdGame.Core.sceneInfo.tiles[2][3]);
         Steps("4");
         Assert.Equal(new[] { 3, 2 }, Play.Hero());
+
+        // Level 10: the bat fills the corridor to the hero; the doubler, with no way, keeps its tile blocked.
+        CmdGame cmd = Play.Level(10);
+        PutHero(6, 1);
+        EnemyTurn();
+        Assert.Equal(new[] { 5, 6 }, At(En(1)));
+        Assert.Equal(0, cmd.grid[6, 5]);
     }
 
     // Job 8: bumping a pickup applies it and leaves a wall there.
@@ -242,7 +249,14 @@ public class BoardTests
     [Fact]
     public void BatWaitsUntilTheHeroIsNearThenLeavesItsPickup()
     {
+        // Next to the hero it strikes from where it stands: the tile stays the bat's.
         CmdGame cmd = Play.Level(6);
+        PutHero(3, 5);
+        EnemyTurn();
+        Assert.Equal("2", Hp());
+        Assert.Same(En(0), cmd.sceneInfo.tiles[4][3]);
+
+        cmd = Play.Level(6);
         Steps("222");
         Assert.Equal(new[] { 3, 4 }, At(En(0)));
         Steps("4");

@@ -134,6 +134,19 @@ public class PlayTests
         Assert.Contains("4,1", Tiles("CmdGame/cntRole"));
         Assert.Equal("4,3", Hero());
         Assert.Null(Slot(5));
+
+        // Level 15: a web worn off the witch is the next one laid; her death leaves that one.
+        Play.Level(15).mngProp.AddProp(12, 2);
+        Player.Wait(0.1f);
+        Play.Step(4);
+        Use(12, 2, 3);
+        Play.Step(3);
+        Play.Step(4);
+        Assert.False(En(2, 3).isNetted);
+        Use(12, 0, 3);
+        Play.Step(4);
+        Assert.Null(En(2, 3));
+        Assert.Equal("0,3", Tiles("CmdGame/pmNet"));
     }
 
     // A clone refused on a clone's tile leaves the prop picked: picking it again cancels, and the hero walks on.
@@ -323,6 +336,14 @@ public class PlayTests
         t.StopLoop(3);
         t.Update(1);
         Assert.Equal(3, calls.Count);
+        // A loop or an invoke that stops itself leaves the one after it.
+        t.StartLoop(4, 0, 0.1f, () => { calls.Add("s"); t.StopLoop(4); });
+        t.StartLoop(5, 0, 0.1f, () => calls.Add("o"));
+        t.StartInvoke(6, 0.1f, () => t.StopInvoke(6));
+        t.StartInvoke(7, 0.1f, () => calls.Add("i"));
+        t.Update(0.1f);
+        t.Update(0.1f);
+        Assert.Equal("l a l s o i o", string.Join(" ", calls));
     }
 
     [Fact]
@@ -348,6 +369,9 @@ public class PlayTests
         s.GoOnAllSound();
         s.StopAllSounds();
         Assert.Equal("", Playing("sound"));
+        CSound early = new CSound();    // before its Init
+        early.Play("x", 0.7f, true);
+        Assert.False(early.isPaused("x"));
     }
 
     [Theory]

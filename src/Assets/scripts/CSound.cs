@@ -16,7 +16,7 @@ public class CSound {
 		public bool isPause;
 	}
 	
-	private List<SAudio> lstAudio;
+	private List<SAudio> lstAudio = new List<SAudio>();
 	
 	private static CSound _sound;
 	private static CSound _music;

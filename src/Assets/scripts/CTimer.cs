@@ -35,7 +35,11 @@ public class CTimer {
 						mcsTempLoop.fn();
 					}
 				}
-				lstLoop[i] = mcsTempLoop;
+				if(i < countLoop && lstLoop[i].id == mcsTempLoop.id){
+					lstLoop[i] = mcsTempLoop;
+				}else{
+					i--;
+				}
 			}
 		}
 		//action
@@ -45,9 +49,11 @@ public class CTimer {
 				mcsTempAction.delay -= deltaTime;
 				if(mcsTempAction.delay <= 0.0f){
 					mcsTempAction.fn();
-					lstAction.RemoveAt(i);
+					if(i < countAction && lstAction[i].id == mcsTempAction.id){
+						lstAction.RemoveAt(i);
+						countAction--;
+					}
 					i--;
-					countAction--;
 				}else{
 					lstAction[i] = mcsTempAction;
 				}

@@ -129,6 +129,7 @@ public class CMngEnemy	{
 			}
 		}
 		else {
+			cmd.SetGrid(e.ty, e.tx, 0);
 			FSM.bNum --;
 		}
 	}
@@ -176,6 +177,7 @@ public class CMngEnemy	{
 			}
 		}
 		else {
+			cmd.SetGrid(e.ty, e.tx, 0);
 			FSM.bNum --;
 		}
 	}
@@ -186,7 +188,7 @@ public class CMngEnemy	{
 	private void DeleteEnemy(MdlEnemy e) {
 		cmd.mngHero.AddScore(e.score);
 		cmd.SetGrid(e.ty, e.tx, 1);
-		if(e.xNet.en) {
+		if(e.isNetted && e.xNet.en) {
 			GameObject.Destroy(e.xNet.en);
 		}
 		cmd.sceneInfo.tiles[e.ty][e.tx] = null;
@@ -569,11 +571,13 @@ public class CMngEnemy	{
 				int x = e.tx;
 				int y = e.ty;
 				EnemyAction(e);
-				cmd.sceneInfo.tiles[y][x] = e.resTile;
-				cmd.SetGrid(y, x, 0);
-				e.resTile = null;
-				e.resBt = 1;
-				e.isObs = false;
+				if(e.tx != x || e.ty != y) {
+					cmd.sceneInfo.tiles[y][x] = e.resTile;
+					cmd.SetGrid(y, x, 0);
+					e.resTile = null;
+					e.resBt = 1;
+					e.isObs = false;
+				}
 			}
 			else {
 				FSM.bNum --;
