@@ -29,6 +29,10 @@ public class BaseUtils
     public static GameObject LoadGameObject(string path, Transform parent)
     {
         GameObject go = LoadGameObject(path);
+        if (go == null)
+        {
+            return null;
+        }
         go.transform.SetParent(parent);
         return go;
     }
@@ -46,6 +50,10 @@ public class BaseUtils
     public static GameObject LoadGameObject(string path, Transform parent, byte identity)
     {
         GameObject go = LoadGameObject(path);
+        if (go == null)
+        {
+            return null;
+        }
         go.transform.SetParent(parent);
         if ((identity & 1) > 0)
         {
@@ -62,6 +70,10 @@ public class BaseUtils
     public static GameObject LoadUI(string path, Transform parent)
     {
         GameObject go = LoadGameObject(path);
+        if (go == null)
+        {
+            return null;
+        }
         RectTransform rt = go.transform as RectTransform;
         rt.SetParent(parent);
         rt.localPosition = Vector3.zero;

@@ -333,6 +333,7 @@ public class CMngProp {
 			return;
 		}
 		
+		oAvalid=true;
 		CSound.sound.Play("push",0.7f);
 		GeneralUseProp();
 		var tr=cmd.mngHero.TrEn;
@@ -449,6 +450,7 @@ public class CMngProp {
 	private void PropEff_shandianFun2(int toX,int toY) {
 		var title=cmd.sceneInfo.tiles;
 		if(title[toY][toX]&&title[toY][toX] is MdlEnemy) {
+			oAvalid=true;
 			GeneralUseProp();
 			int x,y;
 			cmd.mngHero.GetTPos(out x,out y);
