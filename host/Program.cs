@@ -17,18 +17,25 @@ public static class Program
                 continue;
             string rest = w.Length > 1 ? w[1] : null;
             Console.WriteLine("> " + line.Trim());
-            switch (w[0])
+            try
             {
-                case "wait": Player.Wait(F(rest, 0)); break;
-                case "touch": Player.Touch(F(rest, 0), F(rest, 1)); break;
-                case "drag": Player.Drag(F(rest, 0), F(rest, 1), F(rest, 2), F(rest, 3)); break;
-                case "click": Player.Click(rest); break;
-                case "press": Player.Press(rest, true); break;
-                case "release": Player.Press(rest, false); break;
-                case "key": Player.Key(rest); break;
-                case "show": Player.Show(rest); break;
-                case "quit": return 0;
-                default: Console.WriteLine("unknown command: " + w[0]); break;
+                switch (w[0])
+                {
+                    case "wait": Player.Wait(F(rest, 0)); break;
+                    case "touch": Player.Touch(F(rest, 0), F(rest, 1)); break;
+                    case "drag": Player.Drag(F(rest, 0), F(rest, 1), F(rest, 2), F(rest, 3)); break;
+                    case "click": Player.Click(rest); break;
+                    case "press": Player.Press(rest, true); break;
+                    case "release": Player.Press(rest, false); break;
+                    case "key": Player.Key(rest); break;
+                    case "show": Player.Show(rest); break;
+                    case "quit": return 0;
+                    default: Console.WriteLine("unknown command: " + w[0]); break;
+                }
+            }
+            catch (FormatException)
+            {
+                Console.WriteLine("not a number in: " + line.Trim());
             }
         }
         return 0;
@@ -36,6 +43,9 @@ public static class Program
 
     static float F(string s, int i)
     {
-        return float.Parse(s.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[i], CultureInfo.InvariantCulture);
+        string[] a = (s ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        if (i >= a.Length)
+            throw new FormatException();
+        return float.Parse(a[i], CultureInfo.InvariantCulture);
     }
 }
