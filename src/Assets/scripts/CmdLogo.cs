@@ -13,8 +13,8 @@ public partial class CmdLogo : MonoBehaviour {
 	}
 	
 	private void FadeShade1(){
-		Tweener t1 = imgShade.DOFade(0f,2f);
-		t1 = imgShade.DOFade(1,2f).SetDelay(3);
+		imgShade.DOFade(0f,2f);
+		Tweener t1 = imgShade.DOFade(1,2f).SetDelay(3);
 		t1.OnComplete(()=>{
 			imgLogo1.gameObject.SetActive(false);
 			FadeShade2();
@@ -23,9 +23,8 @@ public partial class CmdLogo : MonoBehaviour {
 	
 	private void FadeShade2(){
 		Tweener t2 = imgShade.DOFade(0f,2f);
-		t2.OnComplete(bc);
+		t2.OnComplete(OnLogo2Shown);
 		t2 = imgShade.DOFade(1,2f).SetDelay(4);
-		Tweener t3 = t2;
-		t3.OnComplete(()=>{ Application.LoadLevel("main");});		
+		t2.OnComplete(()=>{ Application.LoadLevel("main");});		
 	}
 }
