@@ -111,8 +111,7 @@ public class CMngScene
     public GameObject CreateTile(string path, int i, int j)
     {
         GameObject go = BaseUtils.LoadGameObject(path, cmd.cntFloor);
-        Vector3 v = new Vector3(j, 0, -i);
-        go.transform.position = v;
+        go.transform.position = new Vector3(j, 0, -i);
         return go;
     }
 
@@ -188,9 +187,9 @@ public class CMngScene
 
     public void PlaceSheet(int num)
     {
-        MdlTile[][] m_arrMtx = cmd.sceneInfo.tiles;
-        int row = m_arrMtx.Length;
-        int col = m_arrMtx[0].Length;
+        MdlTile[][] tiles = cmd.sceneInfo.tiles;
+        int row = tiles.Length;
+        int col = tiles[0].Length;
         if (lstSheet == null)
             lstSheet = new List<STile>();
         MdlTile m;
@@ -199,7 +198,7 @@ public class CMngScene
         {
             for (int j = 0; j < col; ++j)
             {
-                m = m_arrMtx[i][j];
+                m = tiles[i][j];
                 if ((m == null || !m.isObs) && !matrixSheet[i, j])
                     lstPoint.Add(new SPoint(j, i));
             }

@@ -98,7 +98,7 @@ public class CMngUI
         if (ui)
         {
             Tweener t;
-            DG.Tweening.TweenCallback mtDestroy1 = () =>
+            DG.Tweening.TweenCallback mtFlyToSlot = () =>
             {
                 t = tr.DOMove(ui.transform.position, 0.25f, false);
                 t.OnComplete(() =>
@@ -119,7 +119,7 @@ public class CMngUI
                 ui.SetActive(false);
             }
             t = tr.DOScale(0, 0.5f).From();
-            t.OnComplete(mtDestroy1);
+            t.OnComplete(mtFlyToSlot);
         }
         else
         {
@@ -131,11 +131,11 @@ public class CMngUI
 
     public GameObject UpdatePropNum(int index, int num)
     {
-        GameObject go2 = null;
+        GameObject go = null;
         if (num > 0)
         {
             Transform tr = arrProp[index].FindChild("goProp");
-            go2 = tr.gameObject;
+            go = tr.gameObject;
             tr = tr.FindChild("num");
             tr.GetComponent<Text>().text = "" + num;
         }
@@ -143,13 +143,12 @@ public class CMngUI
         {
             UnityEngine.Object.Destroy(arrProp[index].GetChild(0).gameObject);
         }
-        return go2;
+        return go;
     }
 
     public GameObject GetGoByPropIndex(int index)
     {
-        GameObject go = arrProp[index].GetChild(0).gameObject;
-        return go;
+        return arrProp[index].GetChild(0).gameObject;
     }
     
     public void UpdateScore(int num)
@@ -283,7 +282,7 @@ public class CMngUI
         }
     }
 
-    private static void br()
+    private static void PlayStarSound()
     {
         CSound.sound.Play("star", 0.7f);
     }
@@ -301,7 +300,7 @@ public class CMngUI
         {
             Transform star = tr.FindChild(string.Format("mg/star{0}", i + 1));
             star.gameObject.SetActive(true);
-            star.DOScale(Vector3.zero, 0.3f).From().SetDelay(0.3f * (i + 1)).SetUpdate(true).OnStart(br);
+            star.DOScale(Vector3.zero, 0.3f).From().SetDelay(0.3f * (i + 1)).SetUpdate(true).OnStart(PlayStarSound);
         }
     }
 
