@@ -260,11 +260,11 @@ public class CmdGame : MonoBehaviour
         mngUI.EyesToBlack();
     }
 
-    public void End(bool flag)
+    public void End(bool isEnd)
     {
-        mngHero.End(flag);
-        mngProp.End(flag);
-        mngScene.End(flag);
+        mngHero.End(isEnd);
+        mngProp.End(isEnd);
+        mngScene.End(isEnd);
 
         SaveData();
 
@@ -280,11 +280,9 @@ public class CmdGame : MonoBehaviour
         MngData.mcsPlayer.mcnValidPropNum = mngProp.ValidPropNum;
 
         const int MAX_VALID_PROP_NUM = 5;
-        MdlProp arrProp;
         for (int i = 0; i < MAX_VALID_PROP_NUM;i++)
         {
-            arrProp = mngProp.ArrProp[i];
-            MngData.mcsPlayer.arrProp[i] = arrProp;
+            MngData.mcsPlayer.arrProp[i] = mngProp.ArrProp[i];
         }
 
         MngData.SavePlayerData(CGod.Core.curCp, GetStarNum());

@@ -34,7 +34,7 @@ public class MooFmGLevel : MonoBehaviour {
                 Transform grid = con.GetChild(j);
                 int id = i * 10 + j + 1;
 
-                if (id < curPass + 1 || id == curPass + 1)
+                if (id <= curPass + 1)
                 {
                     UnlockLevel(grid, id);
 
