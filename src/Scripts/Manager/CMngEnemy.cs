@@ -193,8 +193,7 @@ public class CMngEnemy	{
 		}
 		cmd.sceneInfo.tiles[e.ty][e.tx] = null;
 		lstEn.Remove(e);
-		Vector3 p = e.tr.position;
-		Utils.CreateFx_die(p);
+		Utils.CreateFx_die(e.tr.position);
 		GameObject.Destroy(e.go);
 	}
 
@@ -246,14 +245,14 @@ public class CMngEnemy	{
 		e.hp --;
 		if(e.hp <= 0) {
 			DeleteEnemy(e);
-			int tiles = cmd.sceneInfo.tiles.Length;
-			int total = cmd.sceneInfo.tiles[0].Length;
+			int row = cmd.sceneInfo.tiles.Length;
+			int col = cmd.sceneInfo.tiles[0].Length;
 			int hx, hy;
 			cmd.mngHero.GetTPos(out hx, out hy);
 			if(e.funAct == null) {
 				for(int i = e.ty-1; i <= e.ty+1; i ++) {
 					for(int j = e.tx-1; j <= e.tx+1; j ++) {
-						if(i>=0 && i<tiles && j>=0 && j<total) {
+						if(i>=0 && i<row && j>=0 && j<col) {
 							GameObject fx = BaseUtils.LoadGameObject("Widget/fxFire", cmd.transform);
 							Utils.SetPosByTPos(fx.transform, j, i);
 							if(cmd.sceneInfo.tiles[i][j] && cmd.sceneInfo.tiles[i][j] is MdlEnemy) {
@@ -276,7 +275,7 @@ public class CMngEnemy	{
 						if(j == e.tx) {
 							continue;
 						}
-						if(i>=0 && i<tiles && j>=0 && j<total) {
+						if(i>=0 && i<row && j>=0 && j<col) {
 							GameObject fx = BaseUtils.LoadGameObject("Widget/fxFire", cmd.transform);
 							Utils.SetPosByTPos(fx.transform, j, i);
 							if(cmd.sceneInfo.tiles[i][j] && cmd.sceneInfo.tiles[i][j] is MdlEnemy) {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using System;
 
 public class MonoHelp : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerExitHandler 
 {
@@ -13,14 +12,14 @@ public class MonoHelp : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     public void OnPointerDown(PointerEventData eventData)
     {
         CMngInput.oeCtrl = false;
-        CmdGame.Core.run += new Action(fun);
+        CmdGame.Core.run += fun;
     }
      
 
     public void OnPointerExit(PointerEventData eventData)
     {
         CMngInput.oeCtrl = true;
-        CmdGame.Core.run -= new Action(fun);
+        CmdGame.Core.run -= fun;
 
         tt = 0;
         oActive = false;
@@ -30,7 +29,7 @@ public class MonoHelp : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     public void OnPointerUp(PointerEventData eventData)
     {
         CMngInput.oeCtrl = true;
-        CmdGame.Core.run -= new Action(fun);
+        CmdGame.Core.run -= fun;
         tt = 0;
         oActive = false;
         CmdGame.Core.mngUI.HideHelpMsg();
