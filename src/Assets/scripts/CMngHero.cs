@@ -327,18 +327,18 @@ public class CMngHero {
 
     private void FenshenTest() {
         if (lstFS != null) {
-            MdlTile[][] ntlSceneInfos = cmd.sceneInfo.tiles;
-            for (int i = lstFS.Count, cnt = 0; cnt < i; cnt++) {
-                if (ntlSceneInfos[lstFS[cnt].ty][lstFS[cnt].tx] && ntlSceneInfos[lstFS[cnt].ty][lstFS[cnt].tx] is MdlEnemy) {
-                    GameObject.Destroy(lstFS[cnt].en);
-                    lstFS.RemoveAt(cnt);
-                    cnt--;
+            MdlTile[][] tiles = cmd.sceneInfo.tiles;
+            for (int i = 0, cnt = lstFS.Count; i < cnt; i++) {
+                if (tiles[lstFS[i].ty][lstFS[i].tx] && tiles[lstFS[i].ty][lstFS[i].tx] is MdlEnemy) {
+                    GameObject.Destroy(lstFS[i].en);
+                    lstFS.RemoveAt(i);
                     i--;
-                } else if (lstFS[cnt].ty == info.ty && lstFS[cnt].tx == info.tx) {
-                    GameObject.Destroy(lstFS[cnt].en);
-                    lstFS.RemoveAt(cnt);
                     cnt--;
+                } else if (lstFS[i].ty == info.ty && lstFS[i].tx == info.tx) {
+                    GameObject.Destroy(lstFS[i].en);
+                    lstFS.RemoveAt(i);
                     i--;
+                    cnt--;
                 }
             }
         }
@@ -349,14 +349,14 @@ public class CMngHero {
     /// </summary>
     private void DeductFSSpirit() {
         if (lstFS != null) {
-            for (int i = lstFS.Count, k = 0; k < i; k++) {
+            for (int cnt = lstFS.Count, k = 0; k < cnt; k++) {
                 MdlFenshen fs = lstFS[k];
                 fs.spirit--;
                 if (fs.spirit <= 0) {
                     GameObject.Destroy(fs.en);
                     lstFS.RemoveAt(k);
                     k--;
-                    i--;
+                    cnt--;
                 }
             }
         }

@@ -43,7 +43,7 @@ public class CMngInput {
     /// <summary>
     /// 游戏界面的屏幕高度的0.4
     /// </summary>
-    private float yRgiht;
+    private float yRight;
     /// <summary>
     /// 游戏界面的屏幕宽度的0.85
     /// </summary>
@@ -60,7 +60,7 @@ public class CMngInput {
         ResetActive();
         yLeft = Screen.height * 0.7f;          // 屏幕高度的0.7
         xLeft = Screen.width  * 0.1f;           // 屏幕宽度的0.1
-        yRgiht = Screen.height * 0.4f;          // 屏幕高度的0.4
+        yRight = Screen.height * 0.4f;          // 屏幕高度的0.4
         xRight = Screen.width * 0.85f;          // 屏幕宽度的0.85
     }
 
@@ -136,7 +136,7 @@ public class CMngInput {
             #region 左右控制,横竖屏控制检测
             //控制左右
             //屏幕底部左右界限
-            if ((a.x < xLeft && a.y < yLeft) || (a.x > xRight && a.y < yRgiht)) {
+            if ((a.x < xLeft && a.y < yLeft) || (a.x > xRight && a.y < yRight)) {
                 return;
             }
             #endregion

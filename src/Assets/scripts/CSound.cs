@@ -110,7 +110,7 @@ public class CSound {
 
 	public void StopAllSounds(){
 		int len = lstAudio.Count;
-		for(int i=0;i<len;i--,len--,i++){
+		for(int i=0;i<len;len--){
 			lstAudio[i].isStop = true;
 			pool.DespawnItem(lstAudio[i].go);
 			lstAudio.RemoveAt(i);

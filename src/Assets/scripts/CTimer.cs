@@ -64,8 +64,7 @@ public class CTimer {
 	#region public
 	
 	public void StartInvoke(int id,float delay,System.Action fn){
-		SActionNode node;
-		node = new SActionNode();
+		SActionNode node = new SActionNode();
 		node.id = id;
 		node.delay = delay;
 		node.fn = fn;
@@ -76,7 +75,7 @@ public class CTimer {
 	public void StopInvoke(int id){
 		for(int i=0;i<countAction;i++){
 			SActionNode node = lstAction[i];
-			if(node.id.CompareTo(id) == 0){
+			if(node.id == id){
 				lstAction.RemoveAt(i);
 				countAction--;
 				break;
@@ -95,8 +94,7 @@ public class CTimer {
 	}
 
 	public void StartLoop(int id, float delay, float interval, System.Action fn){
-		SLoopNode node;
-		node = new SLoopNode();
+		SLoopNode node = new SLoopNode();
 		node.id = id;
 		node.delay = delay;
 		node.tm = 0.0f;
@@ -109,7 +107,7 @@ public class CTimer {
 	public void StopLoop(int id){		
 		for(int i=0;i<countLoop;i++){
 			SLoopNode node = lstLoop[i];
-			if(node.id.CompareTo(id) == 0){
+			if(node.id == id){
 				lstLoop.RemoveAt(i);
 				countLoop--;
 				break;
