@@ -448,8 +448,8 @@ public class CMngProp {
 		fun2=PropEff_shandianFun2;
 	}
 	private void PropEff_shandianFun2(int toX,int toY) {
-		var title=cmd.sceneInfo.tiles;
-		if(title[toY][toX]&&title[toY][toX] is MdlEnemy) {
+		var tiles=cmd.sceneInfo.tiles;
+		if(tiles[toY][toX]&&tiles[toY][toX] is MdlEnemy) {
 			oAvalid=true;
 			GeneralUseProp();
 			int x,y;
@@ -469,9 +469,9 @@ public class CMngProp {
 	private void ShandianLogic(int x,int y, int tx,int ty) {
 		var tiles=cmd.sceneInfo.tiles;
 		int rowNum=tiles.Length;
-		int colNun=tiles[0].Length;
+		int colNum=tiles[0].Length;
 		FSM.ChangeViceState(ESM.none);
-		if(tx>=0&&tx<colNun){
+		if(tx>=0&&tx<colNum){
 			if(ty>=0&&ty<rowNum){
 				if(tiles[ty][tx]&&tiles[ty][tx] is MdlEnemy) {
 					var e=tiles[ty][tx] as MdlEnemy;	
@@ -481,9 +481,9 @@ public class CMngProp {
 						
 						FSM.bNum++;
 						//fx
-						Vector3 of=Utils.GetPosByTPos(x,y);
-						Vector3 my=Utils.GetPosByTPos(tx,ty);
-						float dt=Utils.CreateFx_elec(pmElec,of,my);
+						Vector3 fromPos=Utils.GetPosByTPos(x,y);
+						Vector3 toPos=Utils.GetPosByTPos(tx,ty);
+						float dt=Utils.CreateFx_elec(pmElec,fromPos,toPos);
 						Utils.DoDelay(dt,((tx1,ty1)=>{
 							e.funGetDamage(e);
 							FSM.bNum--;
@@ -605,7 +605,7 @@ public class CMngProp {
 		GeneralUseProp();
 		var tiles=cmd.sceneInfo.tiles;
 		int rowNum=tiles.Length;
-		int colNun=tiles[0].Length;
+		int colNum=tiles[0].Length;
 		for(int i=toY-1;i<=toY+1;i++) {
 			for(int j=toX-1;j<=toX+1;j++) {
 				int cy=Mathf.Abs(i-toY);
@@ -614,7 +614,7 @@ public class CMngProp {
 				{
 					//gen fx
 					if(i>=0&&i<rowNum) {
-						if(j>=0&&j<colNun) {
+						if(j>=0&&j<colNum) {
 							//left right up down 四方格的
 							var go=BaseUtils.LoadGameObject("Widget/fxFire",cmd.transform);
 							Utils.SetPosByTPos(go.transform,j,i);
@@ -628,7 +628,7 @@ public class CMngProp {
 					}
 				}else if(cx+cy==0){//center 中心
 					if(i>=0&&i<rowNum) {
-						if(j>=0&&j<colNun) {
+						if(j>=0&&j<colNum) {
 							var go=BaseUtils.LoadGameObject("Widget/fxFire",cmd.transform);
 							Utils.SetPosByTPos(go.transform,j,i);
 							Object.Destroy(go,0.25f);
@@ -659,25 +659,25 @@ public class CMngProp {
 	/// <param name="range">Range.</param>
 	private void ShowRange(int tx,int ty, int range) {
 		
-			var title=cmd.sceneInfo.tiles;
+			var tiles=cmd.sceneInfo.tiles;
 			MdlTile tile;
 			STile st;
 			st=new STile();
-			int top;
-			int rowNum=title.Length;
-			int colNun=title[0].Length;
+			int dist;
+			int rowNum=tiles.Length;
+			int colNum=tiles[0].Length;
 			for(int i=ty-range;i<=ty+range;i++) {
 				for(int j=tx-range;j<=tx+range;j++) {
-					if(i<0||i>=rowNum||j<0||j>=colNun) {
+					if(i<0||i>=rowNum||j<0||j>=colNum) {
 						continue;
 					}
 					if(tx==j&&ty==i) {
 						continue;
 					}
-					tile=title[i][j];
-					top=Mathf.Abs(i-ty)+Mathf.Abs(j-tx);
+					tile=tiles[i][j];
+					dist=Mathf.Abs(i-ty)+Mathf.Abs(j-tx);
 					if(tile==null||!tile.isObs){
-						if(top<=range) {
+						if(dist<=range) {
 							st.tx=j;
 							st.ty=i;
 							st.go=pmTile.SpawnItem();
@@ -695,17 +695,17 @@ public class CMngProp {
 	/// <param name="ty">Ty.</param>
 	/// <param name="range">Range.</param>
 	private void ShowRange(int tx,int ty, int range,bool isIgnoreObs) {
-		var title=cmd.sceneInfo.tiles;
+		var tiles=cmd.sceneInfo.tiles;
 		MdlTile tile;
 		STile st;
 		st=new STile();
-		int rowNum=title.Length;
-		int colNun=title[0].Length;
+		int rowNum=tiles.Length;
+		int colNum=tiles[0].Length;
 		for(int i=ty-1;i>=ty-range;i--) {
 			if(i<0) {
 				break;
 			}
-			tile=title[i][tx];
+			tile=tiles[i][tx];
 			if(tile==null||!tile.isObs){
 				st.tx=tx;
 				st.ty=i;
@@ -720,7 +720,7 @@ public class CMngProp {
 			if(i>=rowNum) {
 				break;
 			}
-			tile=title[i][tx];
+			tile=tiles[i][tx];
 			if(tile==null||!tile.isObs){
 				st.tx=tx;
 				st.ty=i;
@@ -735,7 +735,7 @@ public class CMngProp {
 			if(i<0) {
 				break;
 			}
-			tile=title[ty][i];
+			tile=tiles[ty][i];
 			if(tile==null||!tile.isObs){
 				st.tx=i;
 				st.ty=ty;
@@ -747,10 +747,10 @@ public class CMngProp {
 			}
 		}
 		for(int i=tx+1;i<=tx+range;i++) {
-			if(i>=colNun) {
+			if(i>=colNum) {
 				break;
 			}
-			tile=title[ty][i];
+			tile=tiles[ty][i];
 			if(tile==null||!tile.isObs){
 				st.tx=i;
 				st.ty=ty;
