@@ -1,4 +1,4 @@
-// Playing a level, enemy turns and board pickups (jobs 6-8), then the rules they rest on.
+// Playing a level, enemy turns and board pickups, then the rules they rest on.
 using System.Collections.Generic;
 using System.Linq;
 using AStar;
@@ -27,7 +27,7 @@ public class BoardTests
         Utils.SetPosByTPos(CmdGame.Core.mngHero.TrEn, tx, ty);
     }
 
-    // Job 6: Start opens level 1 after the camera intro; the guide turns page by tap; the hero walks by touch.
+    // Start opens level 1 after the camera intro; the guide turns page by tap; the hero walks by touch.
     [Fact]
     public void StartShowsTheBoardTheGuideAndTheHeroWalksByTouch()
     {
@@ -78,7 +78,7 @@ public class BoardTests
         Assert.Equal(new[] { 2, 4 }, Play.Hero());
     }
 
-    // Job 7: after each hero step the doubler moves twice, attacks when next to the hero, dies when bumped.
+    // After each hero step the doubler moves twice, attacks when next to the hero, dies when bumped.
     // A bump into a plain wall costs no turn.
     [Fact]
     public void EnemiesTakeTheirTurnAfterEachHeroStep()
@@ -110,7 +110,7 @@ public class BoardTests
         Assert.Equal(0, cmd.grid[6, 5]);
     }
 
-    // Job 8: bumping a pickup applies it and leaves a wall there.
+    // Bumping a pickup applies it and leaves a wall there.
     [Theory]
     [InlineData(1, "4", 2, 3, 10)]
     [InlineData(2, "4414", 3, 2, 1)]

@@ -1,4 +1,4 @@
-// Jobs 9-12 (props, win/lose/next, pause, sound), then the rules they rest on.
+// Props, win/lose/next, pause and sound, then the rules they rest on.
 using System.Collections.Generic;
 using System.IO;
 using SimpleJSON;
